@@ -77,7 +77,7 @@ namespace SSDWidget
 
         public WindowDriveInfo window_drive_info;
         WindowSMART window_smart;
-        WindowTool window_tool;
+        WindowDiskUtil window_tool;
         WindowDiskUtil window_disk_util;
         WindowDynamicMonitor window_dynamic_monitor;
         WindowCoreAnalyzerWorkload window_core_analyzer_workload;
@@ -163,7 +163,7 @@ namespace SSDWidget
 
             window_drive_info = new WindowDriveInfo();
             window_smart = new WindowSMART();
-            window_tool = new WindowTool();
+            window_tool = new WindowDiskUtil();
             window_disk_util = new WindowDiskUtil();
             window_dynamic_monitor = new WindowDynamicMonitor();
             window_core_analyzer_workload = new WindowCoreAnalyzerWorkload();

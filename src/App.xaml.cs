@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace SSDWidget
+{
+    public partial class App : Application
+    {
+    }
+}

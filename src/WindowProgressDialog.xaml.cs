@@ -1,0 +1,19 @@
+using System;
+using System.Windows;
+using System.Windows.Threading;
+
+namespace SSDWidget
+{
+    // Shown while MainWindow rescans the drives; the scan closes it when it ends.
+    public partial class WindowProgressDialog : Window
+    {
+        public DispatcherTimer dispatcherTimer = new DispatcherTimer();
+
+        public WindowProgressDialog()
+        {
+            InitializeComponent();
+            dispatcherTimer.Interval = TimeSpan.FromMilliseconds(100);
+            dispatcherTimer.Tick += (sender, e) => progressBar.Value = (progressBar.Value + 5) % 105;
+        }
+    }
+}
