@@ -224,7 +224,7 @@ namespace SSDWidget
             foreach (Process p in Process.GetProcessesByName(current.ProcessName))
             {
                 if (p.MainModule.FileName == currentFilePath && p.Id != current.Id)
-                    return current;
+                    return p;
             }
             return null;
         }
@@ -493,6 +493,14 @@ namespace SSDWidget
                     System.GC.Collect();
                     GetWorkLoadStatus(devcnt);
                     System.GC.Collect();
+                    CoreAnalyzerReadSMARTLog(devcnt);
+                    GC.Collect();
+                    if (CoreAnalyzerWorkload.LogVersion[devcnt] == 2)
+                    {
+                        CoreAnalyzerReadSMARTLog2(devcnt);
+                    }
+                    if (DriveInfoLog.isCoresnapshotSupport[devcnt])
+                        GetSSDBackupTime(devcnt);
                     devcnt++;
                 }
             }
@@ -508,6 +516,11 @@ namespace SSDWidget
             // After a rescan the first drive is selected again, whatever was selected before.
             window_drive_info.comboBox_Selec_Drive.SelectedIndex = 0;           
             SetMainButtonStatus();
+            // As after the CSMI scan: the upload covers every drive found, then the tabs.
+            if (SettingLog.isConnect)
+                TransferFileToServer();
+
+            TabSetting(devCnt);
             OnWindowDriveInfo();
             window_setting.SetControlItem();
             flag_refresh = false;
@@ -515,16 +528,15 @@ namespace SSDWidget
 
         public void SetMainButtonStatus()
         {
-            // Every optional feature button is collapsed first, and the checks below only ever
-            // collapse further. After this method, only Drive Info, S.M.A.R.T. and Setting stay as
-            // they were.
-            Grid_Disk_Utility.Visibility = Visibility.Collapsed;
-            Grid_Dynamic_Workload.Visibility = Visibility.Collapsed;
-            Grid_RTC.Visibility = Visibility.Collapsed;
-            Grid_CoreAnalyzer.Visibility = Visibility.Collapsed;
-            Grid_CoreSnapshot.Visibility = Visibility.Collapsed;
-            Grid_CoreSnapshotLite2.Visibility = Visibility.Collapsed;
-            Grid_Remote_Monitor.Visibility = Visibility.Collapsed;
+            // Every optional feature button is shown first, and the checks below collapse those
+            // the current drive lacks.
+            Grid_Disk_Utility.Visibility = Visibility.Visible;
+            Grid_Dynamic_Workload.Visibility = Visibility.Visible;
+            Grid_RTC.Visibility = Visibility.Visible;
+            Grid_CoreAnalyzer.Visibility = Visibility.Visible;
+            Grid_CoreSnapshot.Visibility = Visibility.Visible;
+            Grid_CoreSnapshotLite2.Visibility = Visibility.Visible;
+            Grid_Remote_Monitor.Visibility = Visibility.Visible;
 
             if (DriveInfoLog.busType[DriveInfoLog.CurrDev] == (int)CaltenoApiIoctl.BusType.BusTypeRaid)
             {
@@ -1713,7 +1725,7 @@ namespace SSDWidget
             Label_Tab2.Content = "Drive" + (tabShift + 2);
             Label_Tab3.Content = "Drive" + (tabShift + 3);
             Label_Tab4.Content = "Drive" + (tabShift + 4);
-            swichTab(DriveInfoLog.CurrDev + 1 + tabShift);
+            swichTab(DriveInfoLog.CurrDev + 1 - tabShift);
         }
 
         private void Btn_Tab_Right_Control_Click(object sender, RoutedEventArgs e)
@@ -2510,7 +2522,7 @@ namespace SSDWidget
             // The year is sent as its offset from 2000.
             int present_year = m_dt.Year - 2000;
 
-            lpDLLRTC_SetTime(iDev, busType, present_second, present_min, present_hour,
+            lpDLLRTC_SetTime(DriveInfoLog.Phyno[iDev], busType, present_second, present_min, present_hour,
                             present_week, present_day, present_month, present_year);
 
         }

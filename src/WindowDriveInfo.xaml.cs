@@ -323,10 +323,6 @@ namespace SSDWidget {
                     show_str[supportCnt] = "TRIM";
                     supportCnt++;
                 }
-                // TRIM support is set to true for any device that has a feature string, whether or
-                // not "TRIM" appears in it.
-                DriveInfoLog.isTRIMSupport[i] = true;
-
                 if (DriveInfoLog.SupportFeature[i].IndexOf("Security") >= 0)
                 {
                     show_str[supportCnt] = "Security";
@@ -532,7 +528,11 @@ namespace SSDWidget {
 			}
 			imgLifetimeStatus.Stretch = Stretch.Fill;
 			imgLifetimeStatus.Source = image;
-			labelLifetime.Content = percentlifetime + "%";
+			if (this.lifetimeMode == 1) {
+				labelLifetime.Content = LifetimeStatusLog.lifetime[i] + " " + this.FindResource("Days").ToString();
+			} else {
+				labelLifetime.Content = percentlifetime + "%";
+			}
 		}
 
 
@@ -940,13 +940,13 @@ namespace SSDWidget {
 
 		private void button_Change_Lifetime_Mode_Click(object sender, RoutedEventArgs e) {
 			
-			// This only flips the flag between 0 and 1; the window refresh does not read
-			// lifetimeMode here.
+			// Flips between the percentage (0) and the remaining lifetime (1), and shows it again.
 			if (this.lifetimeMode == 1) {
 				this.lifetimeMode = 0;
 			} else {
 				this.lifetimeMode = 1;
 			}
+			this.ShowLifetimeStatus();
 		}
         #endregion
 
