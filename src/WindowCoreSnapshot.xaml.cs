@@ -52,7 +52,6 @@ namespace SSDWidget
         public WindowCoreSnapshotLite2()
         {
             version = 2;
-            Title = "WindowCoreSnapshotLite2";
         }
     }
 }

@@ -34,13 +34,13 @@ namespace ChartDirector
     {
         internal double X, Y, FontSize;
         internal string Font, Template = "{label}";
-        internal int Alignment, FontColor, BackColor = Chart.Transparent, EdgeColor = Chart.Transparent;
+        internal int Alignment, FontColor, BackColor = Chart.Transparent;
 
         public void setAlignment(int alignment) { Alignment = alignment; }
 
         public void setFontColor(int color) { FontColor = color; }
 
-        public void setBackground(int color, int edgeColor) { BackColor = color; EdgeColor = edgeColor; }
+        public void setBackground(int color, int edgeColor) { BackColor = color; }
 
         public void setText(string text) { Template = text; }
     }

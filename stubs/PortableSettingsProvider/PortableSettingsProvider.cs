@@ -58,8 +58,11 @@ namespace Bluegrams.Application
             XElement root = Load();
             foreach (SettingsPropertyValue value in collection)
             {
+                // A value never read still stands at its default: nothing to write.
+                if (value.SerializedValue == null)
+                    continue;
                 root.Elements("setting").Where(e => (string)e.Attribute("name") == value.Name).Remove();
-                root.Add(new XElement("setting", new XAttribute("name", value.Name), value.SerializedValue?.ToString() ?? ""));
+                root.Add(new XElement("setting", new XAttribute("name", value.Name), value.SerializedValue.ToString()));
             }
             root.Save(FilePath);
         }
