@@ -323,6 +323,7 @@ namespace SSDWidget {
                     show_str[supportCnt] = "TRIM";
                     supportCnt++;
                 }
+
                 if (DriveInfoLog.SupportFeature[i].IndexOf("Security") >= 0)
                 {
                     show_str[supportCnt] = "Security";
