@@ -68,7 +68,7 @@ namespace ChartDirector
 
         public void setData(double[] data, string[] labels) { this.data = data; this.labels = labels; }
 
-        // Sector labels are not drawn; the legend carries the values.
+        // Sector labels are not drawn (SSDWidget passes a transparent colour); the legend carries the values.
         public void setLabelStyle(string font, double fontSize, int color) { }
 
         public void setBackground(int color, int edgeColor) { background = color; edge = edgeColor; }

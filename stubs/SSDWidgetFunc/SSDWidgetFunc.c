@@ -499,6 +499,8 @@ static SIM_DRIVE *find_by_phyno(int phyno)
 
 static int list_drive(int phyno, int nvme, int *errcode, DRIVE_INFO *out)
 {
+    if (drive_count == 0)
+        load_drives();
     for (int i = 0; i < drive_count; i++) {
         DRIVE_INFO *di = &drives[i].info;
         if (drives[i].csmi_port < 0 && di->phyno == phyno && (di->busType == BUS_NVME) == nvme) {
@@ -542,16 +544,12 @@ API int CALL GetDriveInfo(void **ptr)
 API int CALL GetDriveList(int phyno, int index, int *errcode, DRIVE_INFO *info)
 {
     (void)index;
-    if (drive_count == 0)
-        load_drives();
     return list_drive(phyno, 0, errcode, info);
 }
 
 API int CALL GetNVMeDriveList(int phyno, int index, int *errcode, DRIVE_INFO *info)
 {
     (void)index;
-    if (drive_count == 0)
-        load_drives();
     return list_drive(phyno, 1, errcode, info);
 }
 
