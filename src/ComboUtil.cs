@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Windows.Controls;
 
 namespace SSDWidget
@@ -27,13 +26,20 @@ namespace SSDWidget
         // The selected entry, or one whose Value is "" when nothing is selected.
         public static ComboBoxItem GetItem(ComboBox comboBox)
         {
-            return comboBox.SelectedItem as ComboBoxItem ?? new ComboBoxItem("", "");
+            ComboBoxItem item = comboBox.SelectedItem as ComboBoxItem;
+            if (item == null)
+                item = new ComboBoxItem("", "");
+            return item;
         }
 
         public static void RemoveItem(ComboBox comboBox, string value)
         {
-            foreach (ComboBoxItem item in comboBox.Items.OfType<ComboBoxItem>().Where(x => x.Value == value).ToList())
-                comboBox.Items.Remove(item);
+            for (int k = comboBox.Items.Count - 1; k >= 0; k--)
+            {
+                ComboBoxItem item = comboBox.Items[k] as ComboBoxItem;
+                if (item != null && item.Value == value)
+                    comboBox.Items.RemoveAt(k);
+            }
         }
     }
 }

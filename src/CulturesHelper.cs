@@ -1,6 +1,6 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Globalization;
-using System.Linq;
 using System.Windows;
 
 namespace SSDWidget
@@ -17,10 +17,15 @@ namespace SSDWidget
         public void ChangeCulture(CultureInfo culture)
         {
             string name = culture.Name == "ja-JP" ? "ja-JP" : "en-US";
-            var dictionaries = Application.Current.Resources.MergedDictionaries;
-            ResourceDictionary old = dictionaries.FirstOrDefault(d => d.Source != null && d.Source.OriginalString.Contains("StringResources."));
-            if (old != null)
-                dictionaries.Remove(old);
+            Collection<ResourceDictionary> dictionaries = Application.Current.Resources.MergedDictionaries;
+            foreach (ResourceDictionary dictionary in dictionaries)
+            {
+                if (dictionary.Source != null && dictionary.Source.OriginalString.Contains("StringResources."))
+                {
+                    dictionaries.Remove(dictionary);
+                    break;
+                }
+            }
             dictionaries.Add(new ResourceDictionary { Source = new Uri("Resources/StringResources." + name + ".xaml", UriKind.Relative) });
         }
     }

@@ -15,11 +15,13 @@ namespace SSDWidget
         {
             InitializeComponent();
             dispatcherTimer.Interval = TimeSpan.FromSeconds(5);
-            dispatcherTimer.Tick += (sender, e) =>
-            {
-                ((MainWindow)Application.Current.MainWindow).GetSSDBackupTime(DriveInfoLog.CurrDev);
-                ShowBackupTime();
-            };
+            dispatcherTimer.Tick += new EventHandler(dispatcherTimer_Tick);
+        }
+
+        private void dispatcherTimer_Tick(object sender, EventArgs e)
+        {
+            ((MainWindow)Application.Current.MainWindow).GetSSDBackupTime(DriveInfoLog.CurrDev);
+            ShowBackupTime();
         }
 
         public void SetInfo()
@@ -32,7 +34,10 @@ namespace SSDWidget
 
         private void ShowBackupTime()
         {
-            label_Last_Backup_Time.Content = DriveInfoLog.LastBackupTime[DriveInfoLog.CurrDev] ?? "Never backup";
+            if (DriveInfoLog.LastBackupTime[DriveInfoLog.CurrDev] == null)
+                label_Last_Backup_Time.Content = "Never backup";
+            else
+                label_Last_Backup_Time.Content = DriveInfoLog.LastBackupTime[DriveInfoLog.CurrDev];
         }
 
         public void SetCoresnapshotButtonStatus()

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Threading;
@@ -26,7 +25,7 @@ namespace SSDWidget
         {
             InitializeComponent();
             dispatcherTimer.Interval = TimeSpan.FromSeconds(1);
-            dispatcherTimer.Tick += dispatcherTimer_Tick;
+            dispatcherTimer.Tick += new EventHandler(dispatcherTimer_Tick);
         }
 
         private void btn_Start_Click(object sender, RoutedEventArgs e)
@@ -39,8 +38,15 @@ namespace SSDWidget
 
             // The PhysicalDisk instance of disk N is named "N C: ..." (or "N" with no letter).
             string phyno = DriveInfoLog.Phyno[DriveInfoLog.CurrDev].ToString();
-            string instance = new PerformanceCounterCategory("PhysicalDisk").GetInstanceNames()
-                .FirstOrDefault(name => name == phyno || name.StartsWith(phyno + " "));
+            string instance = null;
+            foreach (string name in new PerformanceCounterCategory("PhysicalDisk").GetInstanceNames())
+            {
+                if (name == phyno || name.StartsWith(phyno + " "))
+                {
+                    instance = name;
+                    break;
+                }
+            }
             if (instance == null)
             {
                 new WindowMessageDialog(FindResource("The device is not supported.").ToString(), false).ShowDialog();
@@ -58,11 +64,13 @@ namespace SSDWidget
         {
             AddSample(readSamples, readCounter.NextValue());
             AddSample(writeSamples, writeCounter.NextValue());
-            label_Read.Content = FindResource("Read") + ": " + Math.Round(readSamples.Last() / 1024 / 1024, 2) + " MB/s";
-            label_Write.Content = FindResource("Write") + ": " + Math.Round(writeSamples.Last() / 1024 / 1024, 2) + " MB/s";
+            label_Read.Content = FindResource("Read") + ": " + Math.Round(readSamples[readSamples.Count - 1] / 1024 / 1024, 2) + " MB/s";
+            label_Write.Content = FindResource("Write") + ": " + Math.Round(writeSamples[writeSamples.Count - 1] / 1024 / 1024, 2) + " MB/s";
 
             // Both lines share one scale: the largest sample shown reaches the top.
-            double max = Math.Max(1, readSamples.Concat(writeSamples).Max());
+            double max = 1;
+            for (int k = 0; k < readSamples.Count; k++)
+                max = Math.Max(max, Math.Max(readSamples[k], writeSamples[k]));
             Draw(polyline_Read, readSamples, max);
             Draw(polyline_Write, writeSamples, max);
         }
@@ -78,7 +86,7 @@ namespace SSDWidget
         {
             double step = canvas_Chart.ActualWidth / (SampleCount - 1);
             double height = canvas_Chart.ActualHeight;
-            var points = new PointCollection();
+            PointCollection points = new PointCollection();
             for (int k = 0; k < samples.Count; k++)
                 points.Add(new Point(k * step, height - samples[k] / max * height));
             line.Points = points;
@@ -90,8 +98,10 @@ namespace SSDWidget
             dispatcherTimer.Stop();
             isRunning = false;
             btn_Start.Content = "Start";
-            readCounter?.Dispose();
-            writeCounter?.Dispose();
+            if (readCounter != null)
+                readCounter.Dispose();
+            if (writeCounter != null)
+                writeCounter.Dispose();
             readCounter = null;
             writeCounter = null;
             readSamples.Clear();

@@ -13,7 +13,12 @@ namespace SSDWidget
         {
             InitializeComponent();
             dispatcherTimer.Interval = TimeSpan.FromMilliseconds(100);
-            dispatcherTimer.Tick += (sender, e) => progressBar.Value = (progressBar.Value + 5) % 105;
+            dispatcherTimer.Tick += new EventHandler(dispatcherTimer_Tick);
+        }
+
+        private void dispatcherTimer_Tick(object sender, EventArgs e)
+        {
+            progressBar.Value = (progressBar.Value + 5) % 105;
         }
     }
 }

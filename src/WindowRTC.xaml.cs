@@ -26,7 +26,7 @@ namespace SSDWidget
         {
             InitializeComponent();
             alarmTimer.Interval = TimeSpan.FromSeconds(1);
-            alarmTimer.Tick += alarmTimer_Tick;
+            alarmTimer.Tick += new EventHandler(alarmTimer_Tick);
         }
 
         // Sets the drive's clock to now and shows the time sent.

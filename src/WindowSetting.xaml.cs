@@ -75,7 +75,7 @@ namespace SSDWidget
 
             SettingLog.Language = comboBox_Selec_Lang.SelectedIndex == 1 ? "ja-JP" : "en-US";
             Properties.Settings.Default.DefaultCulture = new CultureInfo(SettingLog.Language);
-            new CulturesHelper().ChangeCulture(Properties.Settings.Default.DefaultCulture);
+            new CulturesHelper();
 
             if (!SettingLog.isCheckStatus)
             {
