@@ -435,6 +435,7 @@ namespace SSDWidget
             // indices at TotDevCnt, so RAID-attached drives come first and direct drives are
             // appended after them.
             DriveInfoLog.TotDevCnt = 0;
+            window_drive_info.comboBox_Selec_Drive.Items.Clear();
 
             if (lpDLLisIntelAMDRAID())
             {
@@ -1672,7 +1673,8 @@ namespace SSDWidget
         }
 
         /// <summary>
-        /// index is the 1-based visible tab; 0 is treated like 1. CurrDev is recomputed from
+        /// index is the 1-based visible tab; 0 is treated like 1 (a right slide from Tab1) and 5
+        /// like 4 (a left slide from Tab4). CurrDev is recomputed from
         /// tabShift, so the highlighted tab and the selected drive always agree.
         /// </summary>
         private void swichTab(int index)
@@ -1702,6 +1704,7 @@ namespace SSDWidget
                     Btn_Tab4.Background = brush_btn_tab;
                     break;
                 case 4:
+                case 5:
                     DriveInfoLog.CurrDev = 3 + tabShift;
                     Btn_Tab1.Background = brush_btn_tab;
                     Btn_Tab2.Background = brush_btn_tab;
@@ -1958,6 +1961,7 @@ namespace SSDWidget
                 DriveInfoLog.CoreSnapshotVersion[i] = drive_info.CoreSnapshotVersion;
                 DriveInfoLog.isRTCSupport[i] = drive_info.isRTCSupport;
                 DriveInfoLog.isHealthStatusSupport[i] = drive_info.isHealthStatusSupport;
+                DriveInfoLog.isLifetimeSupport[i] = drive_info.isLifetimeSupport;
 
                 SMARTLog.ItemCnt[i] = 0;
                 // The SMART table holds at most 30 attributes and ends at the first ID of 0.

@@ -16,6 +16,7 @@ namespace SSDWidget
         public void ShowPieChart()
         {
             int i = DriveInfoLog.CurrDev;
+            SetDriveModelLabel();
             double[] data = { CoreAnalyzerWorkload.gTotalCmdSumSum[i, 0], CoreAnalyzerWorkload.gTotalCmdSumSum[i, 1] };
             string[] labels = { FindResource("Read").ToString(), FindResource("Write").ToString() };
             string fileName = "CoreAnalyzer" + i + ".png";
