@@ -63,11 +63,20 @@ namespace SSDWidget
             if (!isControlFilled)
                 return;
             MainWindow main_window = (MainWindow)Application.Current.MainWindow;
+            bool wasStartup = SettingLog.isStartup;
             bool wasCheckStatus = SettingLog.isCheckStatus;
             int oldCheckStatusTime = SettingLog.CheckStatusTime;
             int hours;
 
             SettingLog.isStartup = checkBox_Startup.IsChecked == true;
+            // Registered at once, as SetSetting registers the stored choice at every launch.
+            if (SettingLog.isStartup != wasStartup)
+            {
+                if (SettingLog.isStartup)
+                    MainWindow.lpDLLRegisterStartup();
+                else
+                    MainWindow.lpDLLUnregisterStartup();
+            }
             SettingLog.isCheckStatus = checkBox_CheckStatus.IsChecked == true;
             if (int.TryParse(textBox_CheckStatusTime.Text.Trim(), out hours) && hours >= 1)
                 SettingLog.CheckStatusTime = hours;

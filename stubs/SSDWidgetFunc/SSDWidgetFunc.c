@@ -756,17 +756,57 @@ API int CALL RTC_SetTime(int phyno, int busType, int present_second, int present
     return 1;
 }
 
-/* ---- Plain returns: no registry, no server ---- */
+/* ---- Start with Windows ---- */
 
+#ifdef _WIN32
+/* Runs schtasks with these arguments, with no console window; true when it exits with 0. */
+static int run_schtasks(const char *args)
+{
+    char cmd[MAX_PATH + 128];
+    STARTUPINFOA si;
+    PROCESS_INFORMATION pi;
+    DWORD code = 1;
+
+    memset(&si, 0, sizeof si);
+    si.cb = sizeof si;
+    snprintf(cmd, sizeof cmd, "schtasks %s", args);
+    if (!CreateProcessA(NULL, cmd, NULL, NULL, FALSE, CREATE_NO_WINDOW, NULL, NULL, &si, &pi))
+        return 0;
+    WaitForSingleObject(pi.hProcess, INFINITE);
+    GetExitCodeProcess(pi.hProcess, &code);
+    CloseHandle(pi.hProcess);
+    CloseHandle(pi.hThread);
+    return code == 0;
+}
+#endif
+
+/*
+ * A program that requires administrator is not started from the Run keys, so the calling exe is
+ * registered as a logon task with the highest run level. Elsewhere there is no Windows logon: 0.
+ */
 API int CALL RegisterStartup(void)
 {
-    return 1;
+#ifdef _WIN32
+    char exe[MAX_PATH], args[MAX_PATH + 96];
+    if (!GetModuleFileNameA(NULL, exe, sizeof exe))
+        return 0;
+    snprintf(args, sizeof args, "/create /f /sc onlogon /rl highest /tn SSDWidget /tr \"\\\"%s\\\"\"", exe);
+    return run_schtasks(args);
+#else
+    return 0;
+#endif
 }
 
 API int CALL UnregisterStartup(void)
 {
-    return 1;
+#ifdef _WIN32
+    return run_schtasks("/delete /f /tn SSDWidget");
+#else
+    return 0;
+#endif
 }
+
+/* ---- Remote Monitor: the server can't be had, so the upload is a plain return ---- */
 
 API int CALL TransferFileToServer(int m_devcnt, const char *ip, const char *username, const char *password,
                                   const char *platform, const char *group, int port, int mode)
