@@ -756,6 +756,36 @@ API int CALL RTC_SetTime(int phyno, int busType, int present_second, int present
     return 1;
 }
 
+/* ---- Disk Utility ---- */
+
+/*
+ * 0 when the drive passes a short (1) or extended (2) self-test. 1 when there is no such drive, for
+ * any other mode, or when it fails: later bad blocks at or over their threshold, or for NVMe, media
+ * errors or a critical warning.
+ */
+API int CALL SMARTSelfTest(int mode, int phyno)
+{
+    SIM_DRIVE *d = find_by_phyno(phyno);
+    DRIVE_INFO *di;
+    if (!d || (mode != 1 && mode != 2))
+        return 1;
+    di = &d->info;
+    if (di->BadBlockThreshold != 0 && di->TotalLaterBadCount >= di->BadBlockThreshold)
+        return 1;
+    if (di->busType == BUS_NVME && (di->nvme_smart.MediaAndDataIntegrityErr != 0 || di->nvme_smart.CriticalWarning != 0))
+        return 1;
+    return 0;
+}
+
+/* 0 for an NVMe drive whose supports names secure_erase, 1 otherwise; the erase is not simulated. */
+API int CALL NVMeCryptoErase(int phyno)
+{
+    SIM_DRIVE *d = find_by_phyno(phyno);
+    if (d && d->info.busType == BUS_NVME && d->info.isSecureEraseSupport)
+        return 0;
+    return 1;
+}
+
 /* ---- Start with Windows ---- */
 
 #ifdef _WIN32
