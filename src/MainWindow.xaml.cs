@@ -981,9 +981,14 @@ namespace SSDWidget
             window_drive_info.Show();
             window_smart.Hide();
             window_tool.Hide();
+            window_disk_util.Hide();
             window_dynamic_monitor.Hide();
             window_dynamic_monitor.ResetChart();
             window_core_analyzer_workload.Hide();
+            window_coresnapshot.Hide();
+            window_coresnapshotlite2.Hide();
+            window_coresnapshotlite2.RecoveryPendingTimerStop();
+            window_rtc.Hide();
             window_remote_monitor.Hide();
             window_remote_monitor.Apply();
             window_setting.Hide();
@@ -1305,6 +1310,7 @@ namespace SSDWidget
             window_drive_info.Hide();
             window_smart.Hide();
             window_tool.Hide();
+            window_disk_util.Hide();
             window_dynamic_monitor.Hide();
             window_dynamic_monitor.ResetChart();
             window_core_analyzer_workload.Hide();
@@ -2548,7 +2554,7 @@ namespace SSDWidget
                     int hour = data[2];
                     int minute = data[1];
                     int second = data[0];
-                    if (year == 0)
+                    if (data[5] == 0)
                     {
                         DriveInfoLog.LastBackupTime[i] = "Never backup";
                     }
