@@ -87,16 +87,16 @@ namespace ChartDirector
 
         public bool makeChart(string fileName)
         {
-            var visual = new DrawingVisual();
+            DrawingVisual visual = new DrawingVisual();
             using (DrawingContext dc = visual.RenderOpen())
             {
                 dc.DrawRectangle(Chart.ToBrush(background), new Pen(Chart.ToBrush(edge), 1), new Rect(0, 0, width, height));
                 DrawSlices(dc);
                 DrawLegend(dc);
             }
-            var bitmap = new RenderTargetBitmap(width, height, 96, 96, PixelFormats.Pbgra32);
+            RenderTargetBitmap bitmap = new RenderTargetBitmap(width, height, 96, 96, PixelFormats.Pbgra32);
             bitmap.Render(visual);
-            var encoder = new PngBitmapEncoder();
+            PngBitmapEncoder encoder = new PngBitmapEncoder();
             encoder.Frames.Add(BitmapFrame.Create(bitmap));
             using (FileStream stream = new FileStream(fileName, FileMode.Create))
                 encoder.Save(stream);
@@ -126,7 +126,7 @@ namespace ChartDirector
 
         private Geometry Slice(double start, double sweep)
         {
-            var geometry = new StreamGeometry();
+            StreamGeometry geometry = new StreamGeometry();
             using (StreamGeometryContext ctx = geometry.Open())
             {
                 ctx.BeginFigure(new Point(cx, cy), true, true);
@@ -147,14 +147,14 @@ namespace ChartDirector
         {
             if (legend == null)
                 return;
-            var typeface = new Typeface(legend.Font ?? "Arial");
+            Typeface typeface = new Typeface(legend.Font);
             double y = legend.Y;
             for (int i = 0; i < data.Length; i++)
             {
                 string line = legend.Template.Replace("{label}", i < labels.Length ? labels[i] : "")
                     .Replace("{value}", data[i].ToString(CultureInfo.InvariantCulture));
                 line = Regex.Replace(line, @"<\*[^*]*\*>", " ").Trim();
-                var text = new FormattedText(line, CultureInfo.InvariantCulture, FlowDirection.LeftToRight, typeface,
+                FormattedText text = new FormattedText(line, CultureInfo.InvariantCulture, FlowDirection.LeftToRight, typeface,
                     legend.FontSize, Chart.ToBrush(legend.FontColor), 1.0);
                 double boxSize = legend.FontSize * 0.8;
                 double lineWidth = boxSize + 4 + text.Width;

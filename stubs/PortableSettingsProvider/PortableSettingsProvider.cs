@@ -5,7 +5,6 @@ using System;
 using System.Collections.Specialized;
 using System.Configuration;
 using System.IO;
-using System.Linq;
 using System.Xml.Linq;
 
 namespace Bluegrams.Application
@@ -24,7 +23,7 @@ namespace Bluegrams.Application
         // Makes every property of the given settings read from and write to the portable file.
         public static void ApplyProvider(params ApplicationSettingsBase[] settingsList)
         {
-            var provider = new PortableSettingsProvider();
+            PortableSettingsProvider provider = new PortableSettingsProvider();
             provider.Initialize(provider.Name, new NameValueCollection());
             foreach (ApplicationSettingsBase settings in settingsList)
             {
@@ -38,11 +37,11 @@ namespace Bluegrams.Application
         public override SettingsPropertyValueCollection GetPropertyValues(SettingsContext context, SettingsPropertyCollection collection)
         {
             XElement root = Load();
-            var values = new SettingsPropertyValueCollection();
+            SettingsPropertyValueCollection values = new SettingsPropertyValueCollection();
             foreach (SettingsProperty property in collection)
             {
-                var value = new SettingsPropertyValue(property);
-                XElement stored = root.Elements("setting").FirstOrDefault(e => (string)e.Attribute("name") == property.Name);
+                SettingsPropertyValue value = new SettingsPropertyValue(property);
+                XElement stored = Find(root, property.Name);
                 if (stored != null)
                 {
                     value.SerializedValue = stored.Value;
@@ -61,10 +60,23 @@ namespace Bluegrams.Application
                 // A value never read still stands at its default: nothing to write.
                 if (value.SerializedValue == null)
                     continue;
-                root.Elements("setting").Where(e => (string)e.Attribute("name") == value.Name).Remove();
+                XElement stored = Find(root, value.Name);
+                if (stored != null)
+                    stored.Remove();
                 root.Add(new XElement("setting", new XAttribute("name", value.Name), value.SerializedValue.ToString()));
             }
             root.Save(FilePath);
+        }
+
+        // The stored setting of that name, or null; each is written once.
+        private static XElement Find(XElement root, string name)
+        {
+            foreach (XElement setting in root.Elements("setting"))
+            {
+                if ((string)setting.Attribute("name") == name)
+                    return setting;
+            }
+            return null;
         }
 
         private static XElement Load()
