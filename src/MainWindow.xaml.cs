@@ -1823,7 +1823,7 @@ namespace SSDWidget
             ptr = new IntPtr();
             int j = 1;
 
-            int[] PartOffsetTemp = new int[10];
+            int[] PartOffsetTemp = new int[DriveInfoLog.DriveLetter.GetLength(1) + 1];
 
             for (int k = 0; k <= driveInfo[0].DriveLetterCnt; k++)
             {

@@ -830,12 +830,12 @@ namespace SSDWidget {
 		private void GetTRIMPara(int i) {
 			IntPtr ptr = new IntPtr();
 			int partPos = 1;
-			int[] offsetTemp = new int[10];
+			int[] offsetTemp = new int[DriveInfoLog.DriveLetter.GetLength(1) + 1];
 
 			// The loop runs one step past DriveLetterCnt (j <= count), so one more offset is read
 			// than there are letters, while PartitionNumber is stored only for the real letters.
-			// offsetTemp is filled from index 1 upward, with slot 0 left unused, and it holds at
-			// most 9 entries.
+			// offsetTemp is filled from index 1 upward, with slot 0 left unused, so it has one
+			// slot more than the letter store.
 			for (int j = 0; j <= driveInfo[0].DriveLetterCnt; j++) {
 				lpDLLGetTRIMInfo(ref ptr, DriveInfoLog.Phyno[i], j, DriveInfoLog.DriveLetter[i, j]);
 				trimPara[0] = (TRIM_PARAM)Marshal.PtrToStructure(ptr + 0, typeof(TRIM_PARAM));
