@@ -176,10 +176,10 @@ namespace SSDWidget
 
             Btn_Disk_Info.IsDefault = true;
 
-            SetLangueIyem();
+            SetLanguageItem();
         }
 
-        private void SetLangueIyem()
+        private void SetLanguageItem()
         {
             System.Globalization.CultureInfo culture = Properties.Settings.Default.DefaultCulture;
 
@@ -439,7 +439,7 @@ namespace SSDWidget
 
             if (lpDLLisIntelAMDRAID())
             {
-                RefresUpdateCSMI(prgbar, mode);
+                RefreshUpdateCSMI(prgbar, mode);
             }
 
             RefreshUpdateStandard(prgbar, mode);
@@ -513,7 +513,7 @@ namespace SSDWidget
 
             devCnt = devcnt;
             DriveInfoLog.TotDevCnt = devcnt;
-            ChceckAndFixComboItem(devcnt);
+            CheckAndFixComboItem(devcnt);
             // After a rescan the first drive is selected again, whatever was selected before.
             window_drive_info.comboBox_Selec_Drive.SelectedIndex = 0;           
             SetMainButtonStatus();
@@ -632,7 +632,7 @@ namespace SSDWidget
             OnWindowDriveInfo();
         }
 
-        private void RefresUpdateCSMI(ProgressBar prgbar, int mode)
+        private void RefreshUpdateCSMI(ProgressBar prgbar, int mode)
         {
             int i = 0, j = 0, k = 0;
             int devcnt = 0;
@@ -680,7 +680,7 @@ namespace SSDWidget
 
             devCnt = devcnt;
             DriveInfoLog.TotDevCnt = devcnt;
-            ChceckAndFixComboItem(devcnt);
+            CheckAndFixComboItem(devcnt);
             window_drive_info.comboBox_Selec_Drive.SelectedIndex = 0;
 
             // The upload runs only after the full CSMI scan, so the device count it sends covers
@@ -694,7 +694,7 @@ namespace SSDWidget
             flag_refresh = false;
         }
 
-        private void ChceckAndFixComboItem(int cnt)
+        private void CheckAndFixComboItem(int cnt)
         {
             int itemCnt = window_drive_info.comboBox_Selec_Drive.Items.Count;
 
@@ -1643,9 +1643,9 @@ namespace SSDWidget
             Label_Tab3.IsManipulationEnabled = false;
             Label_Tab4.IsManipulationEnabled = false;
             DriveInfoLog.CurrDev = tabShift;
-            // Tab n sets CurrDev to (n - 1) + tabShift, so the value passed to swichTab works out
+            // Tab n sets CurrDev to (n - 1) + tabShift, so the value passed to SwitchTab works out
             // to n (1..4). For example, with tabShift 2, Tab3 gives CurrDev 4 and index 3.
-            swichTab(DriveInfoLog.CurrDev + 1 - tabShift);
+            SwitchTab(DriveInfoLog.CurrDev + 1 - tabShift);
         }
 
         private void Btn_Tab2_Click(object sender, RoutedEventArgs e)
@@ -1655,7 +1655,7 @@ namespace SSDWidget
             Label_Tab3.IsManipulationEnabled = false;
             Label_Tab4.IsManipulationEnabled = false;
             DriveInfoLog.CurrDev = 1 + tabShift;
-            swichTab(DriveInfoLog.CurrDev + 1 - tabShift);
+            SwitchTab(DriveInfoLog.CurrDev + 1 - tabShift);
         }
 
         private void Btn_Tab3_Click(object sender, RoutedEventArgs e)
@@ -1665,7 +1665,7 @@ namespace SSDWidget
             Label_Tab3.IsManipulationEnabled = true;
             Label_Tab4.IsManipulationEnabled = false;
             DriveInfoLog.CurrDev = 2 + tabShift;
-            swichTab(DriveInfoLog.CurrDev + 1 - tabShift);
+            SwitchTab(DriveInfoLog.CurrDev + 1 - tabShift);
         }
 
         private void Btn_Tab4_Click(object sender, RoutedEventArgs e)
@@ -1675,7 +1675,7 @@ namespace SSDWidget
             Label_Tab3.IsManipulationEnabled = false;
             Label_Tab4.IsManipulationEnabled = true;
             DriveInfoLog.CurrDev = 3 + tabShift;
-            swichTab(DriveInfoLog.CurrDev + 1 - tabShift);
+            SwitchTab(DriveInfoLog.CurrDev + 1 - tabShift);
         }
 
         /// <summary>
@@ -1683,7 +1683,7 @@ namespace SSDWidget
         /// like 4 (a left slide from Tab4). CurrDev is recomputed from
         /// tabShift, so the highlighted tab and the selected drive always agree.
         /// </summary>
-        private void swichTab(int index)
+        private void SwitchTab(int index)
         {
             switch (index)
             {
@@ -1734,7 +1734,7 @@ namespace SSDWidget
             Label_Tab2.Content = "Drive" + (tabShift + 2);
             Label_Tab3.Content = "Drive" + (tabShift + 3);
             Label_Tab4.Content = "Drive" + (tabShift + 4);
-            swichTab(DriveInfoLog.CurrDev + 1 - tabShift);
+            SwitchTab(DriveInfoLog.CurrDev + 1 - tabShift);
         }
 
         private void Btn_Tab_Right_Control_Click(object sender, RoutedEventArgs e)
@@ -1750,7 +1750,7 @@ namespace SSDWidget
             Label_Tab2.Content = "Drive" + (tabShift + 2);
             Label_Tab3.Content = "Drive" + (tabShift + 3);
             Label_Tab4.Content = "Drive" + (tabShift + 4);
-            swichTab(DriveInfoLog.CurrDev + 1 - tabShift);
+            SwitchTab(DriveInfoLog.CurrDev + 1 - tabShift);
         }
 
         private void SetButtonBrush()
