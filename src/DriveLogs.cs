@@ -64,7 +64,7 @@ namespace SSDWidget
         public static int[,] PartitionOffsetAddr = new int[56, 10];
     }
 
-    public static class HeathStatusLog
+    public static class HealthStatusLog
     {
         public static int[] percentage = new int[56];
         public static int[] status = new int[56];

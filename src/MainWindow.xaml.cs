@@ -725,28 +725,28 @@ namespace SSDWidget
             
             // This flag is set only while a dialog for this drive is open. It keeps the timer or a
             // rescan from stacking a second warning for the same drive.
-            if (HeathStatusLog.isShowMessageDialog[devno])
+            if (HealthStatusLog.isShowMessageDialog[devno])
                 return;
 
             // Status 2 is the first warning level and status 3 is the critical level.
-            if (HeathStatusLog.status[devno] == READ_ONLY)
+            if (HealthStatusLog.status[devno] == READ_ONLY)
             {
                 
                 WindowMessageDialog window_message_dialog = new WindowMessageDialog(FindResource("WARNING").ToString() + "! " +
                     FindResource("Disk").ToString() + DriveInfoLog.Phyno[devno] + ": "+
                     FindResource("Your SSD is reaching its life expectancy. Please back up your data for continuity").ToString(), false);
-                HeathStatusLog.isShowMessageDialog[devno] = true;
+                HealthStatusLog.isShowMessageDialog[devno] = true;
                 window_message_dialog.ShowDialog();
-                HeathStatusLog.isShowMessageDialog[devno] = false;
+                HealthStatusLog.isShowMessageDialog[devno] = false;
             }
-            else if (HeathStatusLog.status[devno] == READ_ONLY2)
+            else if (HealthStatusLog.status[devno] == READ_ONLY2)
             {
                 WindowMessageDialog window_message_dialog = new WindowMessageDialog(FindResource("ALERT").ToString() + "! " +
                     FindResource("Disk").ToString() + DriveInfoLog.Phyno[devno] + ": " +
                     FindResource("Your SSD health is in critical condition. Please back up your data immediately.").ToString(), false);
-                HeathStatusLog.isShowMessageDialog[devno] = true;
+                HealthStatusLog.isShowMessageDialog[devno] = true;
                 window_message_dialog.ShowDialog();
-                HeathStatusLog.isShowMessageDialog[devno] = false;
+                HealthStatusLog.isShowMessageDialog[devno] = false;
             }
 
             // This check is independent of the health status. A drive at or past its P/E cycle
@@ -755,9 +755,9 @@ namespace SSDWidget
             {
                 WindowMessageDialog window_message_dialog = new WindowMessageDialog(FindResource("Disk").ToString() + DriveInfoLog.Phyno[devno] + ": " +
                     FindResource("Erase count on the SSD reaches its limited wear life of the default value.Actual life expectancy varies from the flash type on the SSD. You should schedule the replacement of the SSD.").ToString(), false);
-                HeathStatusLog.isShowMessageDialog[devno] = true;
+                HealthStatusLog.isShowMessageDialog[devno] = true;
                 window_message_dialog.ShowDialog();
-                HeathStatusLog.isShowMessageDialog[devno] = false;
+                HealthStatusLog.isShowMessageDialog[devno] = false;
             }
         }
 
@@ -2321,9 +2321,9 @@ namespace SSDWidget
             // because the next call may reuse the same memory.
             healthStatus[0] = (HEALTH_STATUS)Marshal.PtrToStructure(ptr + 0, typeof(HEALTH_STATUS));
 
-            HeathStatusLog.percentage[i] = healthStatus[0].percentage;
-            HeathStatusLog.status[i] = healthStatus[0].status;
-            HeathStatusLog.WarningType[i] = healthStatus[0].WarningType;
+            HealthStatusLog.percentage[i] = healthStatus[0].percentage;
+            HealthStatusLog.status[i] = healthStatus[0].status;
+            HealthStatusLog.WarningType[i] = healthStatus[0].WarningType;
         }
 
         private void GetLifetimeStatus(int i)

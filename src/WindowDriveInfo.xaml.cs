@@ -427,15 +427,15 @@ namespace SSDWidget {
 
 			// A status other than 1, 2 or 3 leaves the BitmapImage uninitialised, and assigning it
 			// as the Source would fail.
-			if (HeathStatusLog.status [i] == OK) {
+			if (HealthStatusLog.status [i] == OK) {
 				image.BeginInit();
 				image.UriSource = new Uri("pack://application:,,,/image/DriveInfo/health_ok.png");
 				image.EndInit();
-			} else if (HeathStatusLog.status [i] == WARNING) {
+			} else if (HealthStatusLog.status [i] == WARNING) {
 				image.BeginInit();
 				image.UriSource = new Uri("pack://application:,,,/image/DriveInfo/health_warning.png");
 				image.EndInit();
-			} else if (HeathStatusLog.status [i] == ALERT) {
+			} else if (HealthStatusLog.status [i] == ALERT) {
 				image.BeginInit();
 				image.UriSource = new Uri("pack://application:,,,/image/DriveInfo/health_alert.png");
 				image.EndInit();
@@ -789,9 +789,9 @@ namespace SSDWidget {
             // The DLL fills ptr with a pointer to its own structure, which is copied into a
             // managed HEALTH_STATUS before its fields are stored per device.
             healthStatus[0] = (HEALTH_STATUS)Marshal.PtrToStructure(ptr + 0, typeof(HEALTH_STATUS));
-			HeathStatusLog.percentage   [i] = healthStatus[0].percentage;
-			HeathStatusLog.status       [i] = healthStatus[0].status;
-			HeathStatusLog.WarningType  [i] = healthStatus[0].WarningType;
+			HealthStatusLog.percentage   [i] = healthStatus[0].percentage;
+			HealthStatusLog.status       [i] = healthStatus[0].status;
+			HealthStatusLog.WarningType  [i] = healthStatus[0].WarningType;
 		}
 
 		private void GetLifetimeStatus(int i) {

@@ -111,8 +111,8 @@ namespace SSDWidget
                 sb.AppendLine("  Model: " + DriveInfoLog.ModelName[i]);
                 sb.AppendLine("  Firmware: " + DriveInfoLog.FirmwareVersion[i]);
                 sb.AppendLine("  Serial Number: " + DriveInfoLog.SerialNumber[i]);
-                sb.AppendLine("  Health: " + (HeathStatusLog.status[i] >= 1 && HeathStatusLog.status[i] <= 3 ? status[HeathStatusLog.status[i]] : HeathStatusLog.status[i].ToString())
-                    + " (" + HeathStatusLog.percentage[i] + "%)");
+                sb.AppendLine("  Health: " + (HealthStatusLog.status[i] >= 1 && HealthStatusLog.status[i] <= 3 ? status[HealthStatusLog.status[i]] : HealthStatusLog.status[i].ToString())
+                    + " (" + HealthStatusLog.percentage[i] + "%)");
                 sb.AppendLine("  Lifetime: " + LifetimeStatusLog.percentage[i] + "%");
                 sb.AppendLine("  Workload (sectors): Today " + WorkloadStatusLog.Today[i] + ", Daily " + WorkloadStatusLog.Daily[i]
                     + ", Week " + WorkloadStatusLog.Week[i] + ", Total " + WorkloadStatusLog.Total[i]);
