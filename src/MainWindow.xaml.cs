@@ -720,8 +720,8 @@ namespace SSDWidget
 
         private void ShowHealthMessageDialog(int devno)
         {
-            int READ_ONLY = 2;
-            int READ_ONLY2 = 3;
+            int WARNING = 2;
+            int ALERT = 3;
             
             // This flag is set only while a dialog for this drive is open. It keeps the timer or a
             // rescan from stacking a second warning for the same drive.
@@ -729,7 +729,7 @@ namespace SSDWidget
                 return;
 
             // Status 2 is the first warning level and status 3 is the critical level.
-            if (HealthStatusLog.status[devno] == READ_ONLY)
+            if (HealthStatusLog.status[devno] == WARNING)
             {
                 
                 WindowMessageDialog window_message_dialog = new WindowMessageDialog(FindResource("WARNING").ToString() + "! " +
@@ -739,7 +739,7 @@ namespace SSDWidget
                 window_message_dialog.ShowDialog();
                 HealthStatusLog.isShowMessageDialog[devno] = false;
             }
-            else if (HealthStatusLog.status[devno] == READ_ONLY2)
+            else if (HealthStatusLog.status[devno] == ALERT)
             {
                 WindowMessageDialog window_message_dialog = new WindowMessageDialog(FindResource("ALERT").ToString() + "! " +
                     FindResource("Disk").ToString() + DriveInfoLog.Phyno[devno] + ": " +
