@@ -162,7 +162,7 @@ namespace SSDWidget {
             // MLC.
             int FlashType = 2;
 
-            if (DriveInfoLog.busType[i] == 17)
+            if (DriveInfoLog.busType[i] == (int)CaltenoApiIoctl.BusType.BusTypeNvme)
             {
                 FlashType = NVME_SMART_LOG.FlashType[i];
             }
@@ -209,9 +209,9 @@ namespace SSDWidget {
             int FinalTemperature;
             int FinalTemperatureF;
 
-            if(DriveInfoLog.busType[i] == 17)
+            if(DriveInfoLog.busType[i] == (int)CaltenoApiIoctl.BusType.BusTypeNvme)
             {
-                // For bus type 17 the temperature is taken as kelvin and converted by subtracting
+                // For an NVMe drive the temperature is taken as kelvin and converted by subtracting
                 // 273. For example, 313 gives 40 °C, and (int)(40 × 1.8) + 32 gives 104 °F. The
                 // cast truncates toward zero before 32 is added.
                 FinalTemperature = DriveInfoLog.Temperature[i] - 273;
@@ -229,7 +229,7 @@ namespace SSDWidget {
             // These starting values are always overwritten in one branch or the other below.
             ulong PECycle = 3000;
 
-            if (DriveInfoLog.busType[i] == 17)
+            if (DriveInfoLog.busType[i] == (int)CaltenoApiIoctl.BusType.BusTypeNvme)
             {
                 AverageEraseCount = NVME_SMART_LOG.AvgEraseCnt[i];
                 PECycle = NVME_SMART_LOG.PECycle[i];
@@ -250,7 +250,7 @@ namespace SSDWidget {
 
             ulong ProtectMode = 0;
 
-            if (DriveInfoLog.busType[i] == 17)
+            if (DriveInfoLog.busType[i] == (int)CaltenoApiIoctl.BusType.BusTypeNvme)
             {
                 ProtectMode = (ulong)NVME_SMART_LOG.SSDProtectMode[i];
             }
@@ -770,9 +770,9 @@ namespace SSDWidget {
 			IntPtr ptr = new IntPtr();
 
             #region // NVMe device use specific DLL Function
-            // Bus type 17 devices take the PCIe/NVMe path with spare-capacity inputs. All other
+            // NVMe devices take the PCIe/NVMe path with spare-capacity inputs. All other
             // buses pass SMART version and block counts instead.
-            if (DriveInfoLog.busType[i] == 17)
+            if (DriveInfoLog.busType[i] == (int)CaltenoApiIoctl.BusType.BusTypeNvme)
             {
                 lpDLLPCIeGetHealthStatus(ref ptr, i, (int)NVME_SMART_LOG.AvailableSpare[i], (int)NVME_SMART_LOG.AvailableSpareThreshold[i], DriveInfoLog.SSDProtectMode[i], DriveInfoLog.AverageEraseCount[i], DriveInfoLog.PECycle[i]);
              
@@ -798,7 +798,7 @@ namespace SSDWidget {
 			IntPtr ptr = new IntPtr();
 
             #region // NVMe device use specific DLL Function
-            if (DriveInfoLog.busType[i] == 17)
+            if (DriveInfoLog.busType[i] == (int)CaltenoApiIoctl.BusType.BusTypeNvme)
             {
                 lpDLLPCIeGetLifetimeStatus(ref ptr, i, (int)NVME_SMART_LOG.PercentageUsed[i]);
             }
