@@ -2309,7 +2309,7 @@ namespace SSDWidget
             // mode, average erase count and P/E cycle.
             if (DriveInfoLog.busType[i] == (int)CaltenoApiIoctl.BusType.BusTypeNvme)
             {
-                lpDLLPCIeGetHealthStatus(ref ptr, i, (int)NVME_SMART_LOG.AvailableSpare[i], (int)NVME_SMART_LOG.AvailableSpareThreshold[i],
+                lpDLLPCIeGetHealthStatus(ref ptr, i, NVME_SMART_LOG.AvailableSpare[i], NVME_SMART_LOG.AvailableSpareThreshold[i],
                     DriveInfoLog.SSDProtectMode[i], DriveInfoLog.AverageEraseCount[i], DriveInfoLog.PECycle[i]);
             }
             else
@@ -2333,7 +2333,7 @@ namespace SSDWidget
 
             if (DriveInfoLog.busType[i] == (int)CaltenoApiIoctl.BusType.BusTypeNvme)
             {
-                lpDLLPCIeGetLifetimeStatus(ref ptr, i, (int)NVME_SMART_LOG.PercentageUsed[i]);
+                lpDLLPCIeGetLifetimeStatus(ref ptr, i, NVME_SMART_LOG.PercentageUsed[i]);
             }
             else
             {
@@ -2350,11 +2350,11 @@ namespace SSDWidget
                 // remaining-life percentage, except a 0 reported while the average erase count is
                 // still below the P/E cycle limit. That case is treated as abnormal and also falls
                 // back to the calculated value.
-                if ((int)DriveInfoLog.LifetimeLeft[i] != 0x6F) {// 0x6F means not V2
-                    if (((int)DriveInfoLog.LifetimeLeft[i] == 0) && ((int)DriveInfoLog.AverageEraseCount[i] < DriveInfoLog.PECycle[i]))// abnormal lifetime left, use the calculated value
+                if (DriveInfoLog.LifetimeLeft[i] != 0x6F) {// 0x6F means not V2
+                    if ((DriveInfoLog.LifetimeLeft[i] == 0) && ((int)DriveInfoLog.AverageEraseCount[i] < DriveInfoLog.PECycle[i]))// abnormal lifetime left, use the calculated value
                         LifetimeStatusLog.percentage[i] = lifetimeStatus[0].percentage;
                     else
-                        LifetimeStatusLog.percentage[i] = (int)(DriveInfoLog.LifetimeLeft[i]); //V2 value
+                        LifetimeStatusLog.percentage[i] = DriveInfoLog.LifetimeLeft[i]; //V2 value
                 }
                 else
                     LifetimeStatusLog.percentage[i] = lifetimeStatus[0].percentage;

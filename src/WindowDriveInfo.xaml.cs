@@ -774,7 +774,7 @@ namespace SSDWidget {
             // buses pass SMART version and block counts instead.
             if (DriveInfoLog.busType[i] == (int)CaltenoApiIoctl.BusType.BusTypeNvme)
             {
-                lpDLLPCIeGetHealthStatus(ref ptr, i, (int)NVME_SMART_LOG.AvailableSpare[i], (int)NVME_SMART_LOG.AvailableSpareThreshold[i], DriveInfoLog.SSDProtectMode[i], DriveInfoLog.AverageEraseCount[i], DriveInfoLog.PECycle[i]);
+                lpDLLPCIeGetHealthStatus(ref ptr, i, NVME_SMART_LOG.AvailableSpare[i], NVME_SMART_LOG.AvailableSpareThreshold[i], DriveInfoLog.SSDProtectMode[i], DriveInfoLog.AverageEraseCount[i], DriveInfoLog.PECycle[i]);
              
             }
             #endregion
@@ -800,7 +800,7 @@ namespace SSDWidget {
             #region // NVMe device use specific DLL Function
             if (DriveInfoLog.busType[i] == (int)CaltenoApiIoctl.BusType.BusTypeNvme)
             {
-                lpDLLPCIeGetLifetimeStatus(ref ptr, i, (int)NVME_SMART_LOG.PercentageUsed[i]);
+                lpDLLPCIeGetLifetimeStatus(ref ptr, i, NVME_SMART_LOG.PercentageUsed[i]);
             }
             #endregion
 
