@@ -138,7 +138,7 @@ namespace SSDWidget
             InitializeComponent();
             Bluegrams.Application.PortableSettingsProvider.SettingsFileName = "setting.config";
             Bluegrams.Application.PortableSettingsProvider.ApplyProvider(SSDWidget.Properties.Settings.Default);
-            CulturesHelper foo = new CulturesHelper();
+            new CulturesHelper();
 
             // If this returns a process, that process is killed before any window is set up.
             Process app = GetRunningInstance();
@@ -2515,7 +2515,6 @@ namespace SSDWidget
         public void RTCSetPresentTime(int i)
         {
             /* transform the present time */
-            int iDev = i;
             int busType = DriveInfoLog.busType[i];
             // Round-tripping through a string drops the sub-second part, so all fields come from
             // one whole-second time.
@@ -2532,7 +2531,7 @@ namespace SSDWidget
             // The year is sent as its offset from 2000.
             int present_year = m_dt.Year - 2000;
 
-            lpDLLRTC_SetTime(DriveInfoLog.Phyno[iDev], busType, present_second, present_min, present_hour,
+            lpDLLRTC_SetTime(DriveInfoLog.Phyno[i], busType, present_second, present_min, present_hour,
                             present_week, present_day, present_month, present_year);
 
         }

@@ -112,10 +112,8 @@ namespace SSDWidget {
 		#endregion
 		public void SetLocate(double top, double left) {
 						
-            // Both (ActualHeight - ActualHeight) and the width term are always zero, so the window
-            // is placed at top + 168 and at left.
-            this.Top = top + (this.ActualHeight - this.ActualHeight) / 2 + 168;
-			this.Left = left + (this.ActualWidth - this.ActualWidth) / 2;
+            this.Top = top + 168;
+			this.Left = left;
 		}
 
         #region //// 將各項資訊設定至畫面          OnWindowDriveInfo()
